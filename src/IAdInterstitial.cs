@@ -1,0 +1,7 @@
+namespace Natija
+{
+    public interface IAdInterstitial
+    {
+        void ShowAd();
+    }
+}
