@@ -1,0 +1,134 @@
+// Stand-in for the phone platform (the Android and iOS projects and their renderers, which can't
+// run here): sets Xamarin.Forms up without a renderer, starts the real App and does the phone's
+// part for it. Shared by the terminal program and the tests.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace Natija.Phone
+{
+    public static class Platform
+    {
+        public static string PropertiesFile = Path.Combine(AppContext.BaseDirectory, "properties.json");
+        public static List<string> OpenedUris = new List<string>();
+        public static int AdsShown;
+        // The caller answers each alert with args.SetResult.
+        public static event Action<AlertArguments> Alert;
+
+        static readonly object subscriber = new object();
+
+        public static App Start(string runtimePlatform = "Android")
+        {
+            Device.PlatformServices = new Services(runtimePlatform);
+            Device.Info = new Info();
+            DependencyService.RegisterSingleton<ISystemResourcesProvider>(new Services(runtimePlatform));
+            DependencyService.RegisterSingleton<IDeserializer>(new Deserializer());
+            DependencyService.RegisterSingleton<IAdInterstitial>(new Interstitial());
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName);
+            MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (page, args) => Alert?.Invoke(args));
+
+            var app = new App();
+            var navigation = (NavigationPage)app.MainPage;
+            navigation.Pushed += (s, e) =>
+            {
+                var stack = navigation.Navigation.NavigationStack;
+                stack[stack.Count - 2].SendDisappearing();
+                Show(e.Page);
+            };
+            navigation.Popped += (s, e) =>
+            {
+                e.Page.SendDisappearing();
+                Show(navigation.CurrentPage);
+            };
+            navigation.IsPlatformEnabled = true;
+            Show(navigation.CurrentPage);
+            return app;
+        }
+
+        static void Show(Page page)
+        {
+            page.IsPlatformEnabled = true;
+            page.SendAppearing();
+        }
+
+        // Every view of a page, in the order of its markup.
+        public static IEnumerable<Element> Views(Element element)
+        {
+            foreach (Element child in ((IElementController)element).LogicalChildren)
+            {
+                yield return child;
+                foreach (Element view in Views(child))
+                    yield return view;
+            }
+        }
+
+        class Services : IPlatformServices, ISystemResourcesProvider
+        {
+            public Services(string runtimePlatform) { RuntimePlatform = runtimePlatform; }
+
+            public string RuntimePlatform { get; }
+            public bool IsInvokeRequired => false;
+            public OSAppTheme RequestedTheme => OSAppTheme.Light;
+            public void BeginInvokeOnMainThread(Action action) => action();
+            public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
+            public Color GetNamedColor(string name) => Color.Default;
+            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest();
+            public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+
+            public void OpenUriAction(Uri uri)
+            {
+                OpenedUris.Add(uri.ToString());
+                Console.WriteLine("[open] " + uri);
+            }
+
+            // Nothing here draws, animates or stores files, so these are not needed.
+            public Ticker CreateTicker() => throw new NotSupportedException();
+            public string GetHash(string input) => throw new NotSupportedException();
+            public string GetMD5Hash(string input) => throw new NotSupportedException();
+            public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
+            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+            public void StartTimer(TimeSpan interval, Func<bool> callback) => throw new NotSupportedException();
+            public void QuitApplication() => throw new NotSupportedException();
+        }
+
+        class Info : DeviceInfo
+        {
+            public override Size PixelScreenSize => new Size(1080, 1920);
+            public override Size ScaledScreenSize => new Size(360, 640);
+            public override double ScalingFactor => 3;
+        }
+
+        // Keeps Application.Properties in PropertiesFile.
+        class Deserializer : IDeserializer
+        {
+            public Task<IDictionary<string, object>> DeserializePropertiesAsync() =>
+                Task.FromResult<IDictionary<string, object>>(File.Exists(PropertiesFile)
+                    ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(PropertiesFile))
+                    : new Dictionary<string, object>());
+
+            public Task SerializePropertiesAsync(IDictionary<string, object> properties)
+            {
+                File.WriteAllText(PropertiesFile, JsonConvert.SerializeObject(properties));
+                return Task.CompletedTask;
+            }
+        }
+
+        // The platform's interstitial ad service: only says what it would show.
+        class Interstitial : IAdInterstitial
+        {
+            public void ShowAd()
+            {
+                AdsShown++;
+                Console.WriteLine("[interstitial ad shown]");
+            }
+        }
+    }
+}
