@@ -58,6 +58,19 @@ namespace Natija.Phone
             page.SendAppearing();
         }
 
+        // A page load in the web view: Navigating, then Navigated unless cancelled.
+        public static void Load(WebView web, string url)
+        {
+            var source = new UrlWebViewSource { Url = url };
+            var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, url);
+            ((IWebViewController)web).SendNavigating(navigating);
+            if (!navigating.Cancel)
+            {
+                web.Source = source;
+                ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, WebNavigationResult.Success));
+            }
+        }
+
         // Every view of a page, in the order of its markup.
         public static IEnumerable<Element> Views(Element element)
         {

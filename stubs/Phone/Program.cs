@@ -81,22 +81,13 @@ namespace Natija.Phone
             else if (verb == "type" && views.OfType<Entry>().FirstOrDefault(e => rest.StartsWith(NameOf(page, e) + " ") || rest.StartsWith(e.Placeholder + " ")) is Entry entry)
                 entry.Text = rest.Substring((rest.StartsWith(NameOf(page, entry) + " ") ? NameOf(page, entry) : entry.Placeholder).Length + 1);
             else if (verb == "load" && views.OfType<WebView>().FirstOrDefault() is WebView web && rest != "")
-            {
-                var source = new UrlWebViewSource { Url = rest };
-                var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, rest);
-                ((IWebViewController)web).SendNavigating(navigating);
-                if (!navigating.Cancel)
-                {
-                    web.Source = source;
-                    ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, rest, WebNavigationResult.Success));
-                }
-            }
+                Platform.Load(web, rest);
             else if (verb == "back" && navigation.Navigation.NavigationStack.Count > 1)
                 navigation.PopAsync();
             else if (verb == "quit")
                 Environment.Exit(0);
             else
-                Console.WriteLine("can't do that here: " + line + " (commands: tap <button or image>, type <entry> <text>, load <url>, back, quit)");
+                Console.WriteLine("can't do that here: " + line + " (commands: tap, type, load, back, quit)");
         }
 
         static string NameOf(Page page, Element view) =>
