@@ -1,6 +1,5 @@
-// Stand-in for the phone platform (the Android and iOS projects and their renderers, which can't
-// run here): sets Xamarin.Forms up without a renderer, starts the real App and does the phone's
-// part for it. Shared by the terminal program and the tests.
+// Stand-in for the phone platform (Android and iOS can't run here): starts the real App on
+// Xamarin.Forms without a renderer. Shared by the terminal program and the tests.
 using System;
 using System.Collections.Generic;
 using System.IO;

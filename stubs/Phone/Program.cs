@@ -1,5 +1,5 @@
-// Stand-in for the phone platform: a terminal program that starts the real App on the stand-in
-// platform, prints the current page as text and takes typed commands in place of taps.
+// Stand-in for the phone platform: a terminal that shows the real App's pages as text and takes
+// typed commands in place of taps.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -24,8 +24,7 @@ namespace Natija.Phone
 
         public override void Post(SendOrPostCallback d, object state) => queue.Add(() => d(state));
 
-        // The app's async void handlers count as running until they end, so the next typed line
-        // waits for a tap's work (such as the version check) to finish, as a person would.
+        // The next typed line waits until the app's async handlers have ended.
         public override void OperationStarted() => running++;
 
         public override void OperationCompleted() => queue.Add(() => running--);
@@ -38,8 +37,7 @@ namespace Natija.Phone
             Platform.Alert += args =>
             {
                 alert = args;
-                Console.WriteLine("[alert] " + args.Title + ": " + args.Message);
-                Console.WriteLine("buttons: " + string.Join(" | ", new[] { args.Accept, args.Cancel }.Where(b => b != null)) + " (type a button's text)");
+                Console.WriteLine("[alert] " + args.Title + ": " + args.Message + " [" + args.Accept + "] [" + args.Cancel + "]");
             };
             navigation = (NavigationPage)Platform.Start(runtimePlatform).MainPage;
             new Thread(() =>

@@ -37,9 +37,7 @@ namespace Natija.Tests
                 while (server.IsListening)
                 {
                     var context = await server.GetContextAsync();
-                    byte[] body = Encoding.UTF8.GetBytes(version);
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
+                    context.Response.Close(Encoding.UTF8.GetBytes(version), false);
                 }
             });
             clsGeneral.VersionUrl = $"http://127.0.0.1:{port}/version.json";
@@ -61,6 +59,8 @@ namespace Natija.Tests
             server.Close();
         }
 
+        const string Result = "الاستعلام عن النتيجة", Settings = "حفظ بيانات الدخول";
+
         List<T> Views<T>() => Platform.Views(navigation.CurrentPage).OfType<T>().ToList();
 
         void Tap(string text) => ((IButtonController)Views<Button>().Single(b => b.Text == text)).SendClicked();
@@ -72,22 +72,22 @@ namespace Natija.Tests
             Assert.True(condition());
         }
 
-        async Task EnterID(string id)
+        void EnterID(string id)
         {
             if (!(navigation.CurrentPage is EnterIDPage))
-                Tap("الاستعلام عن النتيجة");
+                Tap(Result);
             Views<Entry>().Single().Text = id;
             Tap("انتقال لصفحة رمز التحقق");
-            await Task.Yield();
         }
 
-        async Task OpenPdf(string url)
+        async Task<WebView> OpenResultPage(string id)
         {
-            await EnterID("١٢٣٤");
+            EnterID(id);
             await Until(() => navigation.CurrentPage is ShowResultPage);
-            Platform.Load(Views<WebView>().Single(), url);
-            await Until(() => navigation.CurrentPage is pdfPage);
+            return Views<WebView>().Single();
         }
+
+        static string Url(WebView web) => ((UrlWebViewSource)web.Source).Url;
 
         [Fact]
         public async Task MainPageButtonsOpenEachJob()
@@ -97,18 +97,17 @@ namespace Natija.Tests
             Tap("المزيد من التطبيقات");
             Assert.StartsWith("https://play.google.com/store/apps/details", Platform.OpenedUris[0]);
             Assert.StartsWith("https://play.google.com/store/apps/developer", Platform.OpenedUris[1]);
-            Tap("الاستعلام عن النتيجة");
+            Tap(Result);
             Assert.IsType<EnterIDPage>(navigation.CurrentPage);
             await navigation.PopAsync();
-            Tap("حفظ بيانات الدخول");
+            Tap(Settings);
             Assert.IsType<SettingsPage>(navigation.CurrentPage);
         }
 
         [Fact]
         public async Task EnteredIDOpensResultPageAndIsKept()
         {
-            await EnterID("١٢٣٤");
-            await Until(() => navigation.CurrentPage is ShowResultPage);
+            await OpenResultPage("١٢٣٤");
             await navigation.PopAsync();
             Assert.Equal("١٢٣٤", Views<Entry>().Single().Text);
             Assert.Equal("١٢٣٤", Platform.Start().Properties["ID"]);
@@ -118,20 +117,20 @@ namespace Natija.Tests
         [Fact]
         public async Task EmptyIDNewVersionAndServerDownStayOnEnterIDPage()
         {
-            await EnterID("");
+            EnterID("");
             await Until(() => alerts.Count == 1);
             Assert.Equal("رقم الهوية", alerts[0].Title);
 
             version = "{\"NewUrl\": \"https://example.com/new\"}";
             answer = true;
-            await EnterID("1");
+            EnterID("1");
             await Until(() => Platform.OpenedUris.Contains("https://example.com/new"));
             Assert.Equal("تنبيه", alerts[1].Title);
 
             var output = new StringWriter();
             Console.SetOut(output);
             server.Stop();
-            await EnterID("1");
+            EnterID("1");
             await Until(() => alerts.Count == 3);
             Assert.Equal("خطأ", alerts[2].Title);
             Assert.EndsWith("[loading hidden]", output.ToString().Trim());
@@ -142,8 +141,7 @@ namespace Natija.Tests
         public async Task InterstitialShowsEachTimeEnterIDPageAppears()
         {
             int shown = Platform.AdsShown;
-            await EnterID("1");
-            await Until(() => navigation.CurrentPage is ShowResultPage);
+            await OpenResultPage("1");
             await navigation.PopAsync();
             Assert.Equal(shown + 2, Platform.AdsShown);
         }
@@ -151,36 +149,36 @@ namespace Natija.Tests
         [Fact]
         public async Task ResultPageFillsIDAndOpensPdfLinks()
         {
-            await EnterID("١٢٣٤");
-            await Until(() => navigation.CurrentPage is ShowResultPage);
-            var web = Views<WebView>().Single();
+            var web = await OpenResultPage("١٢٣٤");
             var scripts = new List<string>();
             ((IWebViewController)web).EvalRequested += (s, e) => scripts.Add(e.Script);
-            Platform.Load(web, "http://noor.moe.gov.sa/results");
+            Platform.Load(web, "http://site/results");
             Assert.Contains("'1234'", scripts.Single(), StringComparison.Ordinal);
 
-            Platform.Load(web, "http://noor.moe.gov.sa/result.PDF");
+            Platform.Load(web, "http://site/r.PDF");
             await Until(() => navigation.CurrentPage is pdfPage);
-            Assert.Equal("http://noor.moe.gov.sa/result.PDF", ((UrlWebViewSource)Views<WebView>().Single().Source).Url);
-            Assert.Equal("http://noor.moe.gov.sa/results", ((UrlWebViewSource)web.Source).Url);
+            Assert.Equal("http://site/r.PDF", Url(Views<WebView>().Single()));
+            Assert.Equal("http://site/results", Url(web));
         }
 
         [Fact]
         public async Task PdfPageShowsIndicatorWhileNavigating()
         {
-            await OpenPdf("http://noor.moe.gov.sa/result.pdf");
+            Platform.Load(await OpenResultPage("1"), "http://site/r.pdf");
+            await Until(() => navigation.CurrentPage is pdfPage);
             var web = Views<WebView>().Single();
             var indicator = Views<ActivityIndicator>().Single();
-            Platform.Load(web, "http://noor.moe.gov.sa/result.pdf");
+            Assert.Equal("http://site/r.pdf", Url(web));
+            Platform.Load(web, "http://site/r.pdf");
             Assert.False(indicator.IsVisible || indicator.IsRunning);
-            ((IWebViewController)web).SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "http://noor.moe.gov.sa/other.pdf"));
+            ((IWebViewController)web).SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "http://site/"));
             Assert.True(indicator.IsVisible && indicator.IsRunning);
         }
 
         [Fact]
         public async Task SettingsAreSavedAndEyeTogglesPassword()
         {
-            Tap("حفظ بيانات الدخول");
+            Tap(Settings);
             Views<Entry>()[0].Text = "ali";
             Views<Entry>()[1].Text = "secret";
             Tap("حفظ");
