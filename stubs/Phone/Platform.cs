@@ -25,9 +25,10 @@ namespace Natija.Phone
 
         public static App Start(string runtimePlatform = "Android")
         {
-            Device.PlatformServices = new Services(runtimePlatform);
+            var services = new Services(runtimePlatform);
+            Device.PlatformServices = services;
             Device.Info = new Info();
-            DependencyService.RegisterSingleton<ISystemResourcesProvider>(new Services(runtimePlatform));
+            DependencyService.RegisterSingleton<ISystemResourcesProvider>(services);
             DependencyService.RegisterSingleton<IDeserializer>(new Deserializer());
             DependencyService.RegisterSingleton<IAdInterstitial>(new Interstitial());
             MessagingCenter.Unsubscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName);
