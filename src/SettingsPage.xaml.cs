@@ -48,13 +48,14 @@ namespace Natija
             if (Xamarin.Forms.Application.Current.Properties.ContainsKey("Password"))
                 txtPassword.Text = Xamarin.Forms.Application.Current.Properties["Password"].ToString();
             else
-                txtPassword.Text = "";
+                txtPassword.Text = DependencyService.Get<ISecureStore>().Get("Password") ?? "";
         }
 
         async void btnSave_Clicked(System.Object sender, System.EventArgs e)
         {
             Xamarin.Forms.Application.Current.Properties["UserName"] = txtUserName.Text;
-            Xamarin.Forms.Application.Current.Properties["Password"] = txtPassword.Text;
+            DependencyService.Get<ISecureStore>().Set("Password", txtPassword.Text);
+            Xamarin.Forms.Application.Current.Properties.Remove("Password");
             await Xamarin.Forms.Application.Current.SavePropertiesAsync();
 
             await DisplayAlert("تم", "تم حفظ بيانات الدخول", "حسنا");

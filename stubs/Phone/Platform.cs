@@ -1,5 +1,5 @@
-// Stand-in for the phone platform (Android and iOS can't run here): starts the real App on
-// Xamarin.Forms without a renderer. Shared by the terminal program and the tests.
+// Stand-in for the phone platform: starts the real App on Xamarin.Forms without a renderer.
+// Shared by the terminal program and the tests.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,6 +31,7 @@ namespace Natija.Phone
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(services);
             DependencyService.RegisterSingleton<IDeserializer>(new Deserializer());
             DependencyService.RegisterSingleton<IAdInterstitial>(new Interstitial());
+            DependencyService.RegisterSingleton<ISecureStore>(new SecureStore());
             MessagingCenter.Unsubscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName);
             MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (page, args) => Alert?.Invoke(args));
 
@@ -132,6 +133,13 @@ namespace Natija.Phone
                 File.WriteAllText(PropertiesFile, JsonConvert.SerializeObject(properties));
                 return Task.CompletedTask;
             }
+        }
+
+        // The device's secure storage (Keystore, Keychain): a file a key.
+        class SecureStore : ISecureStore
+        {
+            public string Get(string key) => File.Exists(PropertiesFile + key) ? File.ReadAllText(PropertiesFile + key) : null;
+            public void Set(string key, string value) => File.WriteAllText(PropertiesFile + key, value);
         }
 
         // The platform's interstitial ad service: only says what it would show.

@@ -184,6 +184,7 @@ namespace Natija.Tests
             Tap("حفظ");
             await Until(() => alerts.Count == 1);
             Assert.Equal("تم", alerts[0].Title);
+            Assert.DoesNotContain("secret", File.ReadAllText(Platform.PropertiesFile));
             Platform.Start();
             Assert.Equal(new[] { "ali", "secret" }, Platform.Views(new SettingsPage()).OfType<Entry>().Select(e => e.Text));
 
