@@ -9,13 +9,13 @@ namespace Natija {
         public EnterIDPage() {
             InitializeComponent();
             BtnNext.Clicked += BtnNext_Clicked;
-            enterID.Size = AdBanner.Sizes.SmartBannerPortrait;
+            bottombanner.Size = AdBanner.Sizes.SmartBannerPortrait;
             adInterstitial = DependencyService.Get<IAdInterstitial>();
             if (Device.RuntimePlatform == Device.Android) {
-                enterID.AdUnitId = "ANDROID_AD_UNIT_ID";
+                bottombanner.AdUnitId = "ANDROID_AD_UNIT_ID";
             }
             if (Device.RuntimePlatform == Device.iOS) {
-                enterID.AdUnitId = "IOS_AD_UNIT_ID";
+                bottombanner.AdUnitId = "IOS_AD_UNIT_ID";
             }
         }
         protected override void OnAppearing() {
