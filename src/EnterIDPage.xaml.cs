@@ -44,14 +44,14 @@ namespace Natija {
                 // check and continue.
                 if (Device.RuntimePlatform == Device.Android && !string.IsNullOrEmpty(clsGeneral.versionDetails.NewUrl)) {
                     bool answer = await DisplayAlert("تنبيه", "عفوا يوجد نسخة جديدة من التطبيق هذا النسخة غير مدعومة الآن", "تحميل النسخة الجديدة", "لا");
-                    if (answer == true) {
+                    if (answer) {
                         Device.OpenUri(new Uri(clsGeneral.versionDetails.NewUrl));
                     }
                     return;
                 }
                 // Only the navigated ID is converted, so the saved ID keeps any Arabic-Indic
                 // digits the user typed.
-                await Navigation.PushAsync(new Natija.ShowResultPage(ConvertNumbers(TxtID.Text)));
+                await Navigation.PushAsync(new ShowResultPage(ConvertNumbers(TxtID.Text)));
             }
             catch (Exception ex) {
                 // The loading dialog may still be showing if the save or ReadVersion threw.
