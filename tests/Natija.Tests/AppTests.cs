@@ -90,7 +90,7 @@ namespace Natija.Tests
         static string Url(WebView web) => ((UrlWebViewSource)web.Source).Url;
 
         [Fact]
-        public async Task MainPageButtonsOpenEachJob()
+        public async Task MainPageButtonsOpenEachTarget()
         {
             Assert.IsType<MainPage>(navigation.CurrentPage);
             Tap("قيم التطبيق");
